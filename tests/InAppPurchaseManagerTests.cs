@@ -87,7 +87,7 @@ namespace sollatix.cslib.Tests
             {
             }
 
-            Assert.Equal(2, InAppPurchaseManager.GetStorePurchaseResult(purchase));
+            Assert.Equal((int)StorePurchaseStatus.NotPurchased, InAppPurchaseManager.GetStorePurchaseResult(purchase));
             Assert.Null(InAppPurchaseManager.BuySubscriptionAsync("unknown"));
         }
 
